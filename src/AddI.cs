@@ -86,7 +86,7 @@ namespace Gosbust
 
             // The result must be a variable, since storing into a constant or an unparsed operand
             // has no meaning.
-            if (result.SourceBufferType == BufferTypes.Constant || result.SourceBufferType == BufferTypes.Undefined) return null;
+            if (result.SourceBufferType == BufferTypes.Constant || result.SourceBufferType == BufferTypes.Unknown) return null;
             
             return new AddI(instructionIndex, buffer1, buffer2, result);
         }

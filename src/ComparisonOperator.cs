@@ -25,7 +25,7 @@ namespace Gosbust
         {
             // The comparison result has to land in a variable bit buffer; a constant or an
             // unparsed target is rejected before the program runs.
-            if (ResultBuffer.SourceBufferType == BufferTypes.Constant || ResultBuffer.SourceBufferType == BufferTypes.Undefined)
+            if (ResultBuffer.SourceBufferType == BufferTypes.Constant || ResultBuffer.SourceBufferType == BufferTypes.Unknown)
             {
                 errorMessage = "Result buffer must be variable.";
                 return false;

@@ -107,7 +107,7 @@ namespace Gosbust
 
             // A literal or an unparsed word cannot be written to, so a word like "A>>5" is not
             // claimed.
-            if (dest.SourceBufferType == Datatypes.BufferTypes.None || dest.SourceBufferType == Datatypes.BufferTypes.Constant)
+            if (dest.SourceBufferType == Datatypes.BufferTypes.Unknown || dest.SourceBufferType == Datatypes.BufferTypes.Constant)
                 return null;
 
             // The built instance matches the destination type. After the checks above this is

@@ -17,13 +17,13 @@ namespace Gosbust
 
         public override bool IsOk()
         {
-            if (Buffer1.SourceBufferType == Datatypes.BufferTypes.Constant || Buffer1.SourceBufferType == Datatypes.BufferTypes.None)
+            if (Buffer1.SourceBufferType == Datatypes.BufferTypes.Constant || Buffer1.SourceBufferType == Datatypes.BufferTypes.Unknown)
             {
                 errorMessage = "First buffer must be variable.";
                 return false;
             }
 
-            if (Buffer2.SourceBufferType == Datatypes.BufferTypes.Constant || Buffer2.SourceBufferType == Datatypes.BufferTypes.None)
+            if (Buffer2.SourceBufferType == Datatypes.BufferTypes.Constant || Buffer2.SourceBufferType == Datatypes.BufferTypes.Unknown)
             {
                 errorMessage = "Second buffer must be variable.";
                 return false;
@@ -69,9 +69,9 @@ namespace Gosbust
 
             if (b1 == null || b2 == null)
                 return null;
-            if (b1.SourceBufferType == Datatypes.BufferTypes.Constant || b1.SourceBufferType == Datatypes.BufferTypes.None)
+            if (b1.SourceBufferType == Datatypes.BufferTypes.Constant || b1.SourceBufferType == Datatypes.BufferTypes.Unknown)
                 return null;
-            if (b2.SourceBufferType == Datatypes.BufferTypes.Constant || b2.SourceBufferType == Datatypes.BufferTypes.None)
+            if (b2.SourceBufferType == Datatypes.BufferTypes.Constant || b2.SourceBufferType == Datatypes.BufferTypes.Unknown)
                 return null;
             // Mixed types such as "A<>B$" are refused, so the swap never converts between types.
             if (b1.SourceDatatype != b2.SourceDatatype)

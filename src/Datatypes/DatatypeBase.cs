@@ -129,7 +129,7 @@ namespace Gosbust.Datatypes
         /// </summary>
         public bool RuntimeExists(GosbustProgram p)
         {
-            if (SourceBufferType == BufferTypes.Constant || SourceBufferType == BufferTypes.Undefined)
+            if (SourceBufferType == BufferTypes.Constant || SourceBufferType == BufferTypes.Unknown)
             {
                 return false;
             }
