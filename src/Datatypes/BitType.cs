@@ -63,12 +63,9 @@ namespace Gosbust.Datatypes
                 // Extracts the text between the brackets, e.g. "A?[12]" gives "12".
                 vector = word.Substring(word.IndexOf("[") + 1);
                 vector = vector.Substring(0, vector.IndexOf("]"));
-                bool dummyInt = false;
 
-                // The pattern already limits the index; a letter also passes here because
-                // SourceCheckBuffer is called without the "?" suffix, so the final result comes
-                // from the constant check.
-                return vector == "..." || SourceCheckBuffer(vector) || SourceCheckConstant(vector, out dummyInt);
+                // The index is read as an integer at run time, so it is checked as one here.
+                return vector == "..." || IntegerType.TryCreateBuffer(vector) != null;
             }
 
             return false;

@@ -64,9 +64,9 @@ namespace Gosbust.Datatypes
                 // Extracts the text between the brackets, e.g. "A#[7]" gives "7".
                 vector = word.Substring(word.IndexOf("[") + 1);
                 vector = vector.Substring(0, vector.IndexOf("]"));
-                double dummyDouble = 0.0;
 
-                return vector == "..." || SourceCheckBuffer(vector) || SourceCheckConstant(vector, out dummyDouble);
+                // The index is read as an integer at run time, so it is checked as one here.
+                return vector == "..." || IntegerType.TryCreateBuffer(vector) != null;
             }
 
             return false;
@@ -108,9 +108,7 @@ namespace Gosbust.Datatypes
 
         protected override void RuntimeStoreVector(GosbustProgram p, double value)
         {
-            // The existence check here queries the integer arrays under this name, not the float
-            // arrays.
-            if (p.IntArrayBufferExists(SourceCode[0]))
+            if (p.FloatArrayBufferExists(SourceCode[0]))
             {
                 IntegerType i = new IntegerType(VectorSource);
                 int n = i.RuntimeExtract(p);

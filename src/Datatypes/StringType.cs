@@ -15,6 +15,11 @@ namespace Gosbust.Datatypes
 			get { return value ?? ""; }
 			set { this.value = value; }
 		}
+
+		public override string ToString()
+		{
+			return Value;
+		}
 	}
 
 	public class StringType : DatatypeBase<MutableString>
