@@ -28,10 +28,9 @@ namespace Gosbust
         }
 
         /// <summary>
-        /// Splits on a separator outside double quotes, trimming each part. Exception tokens that
-        /// start at a separator are kept inside the current part, unless the separator itself is
-        /// one of the exceptions. Empty input gives an empty list; input without the separator
-        /// gives one item.
+        /// Splits on a separator outside double quotes, trimming each part. Exception tokens are
+        /// kept inside the current part, unless the separator itself is one of the exceptions.
+        /// Empty input gives an empty list; input without the separator gives one item.
         /// </summary>
         public static WordList Create(string code, string separator, params string[] exceptions)
         {
@@ -59,7 +58,10 @@ namespace Gosbust
                         bInsideQuote = !bInsideQuote;
                     }
 
-                    if (bInsideQuote == false && code.Substring(i).StartsWith(separator))
+                    // An exception is kept whole wherever it starts, so "!=" is never split at
+                    // its "=".
+                    if (bInsideQuote == false && (code.Substring(i).StartsWith(separator)
+                        || (!IsOperandCheck && exceptions.Any(e => code.Substring(i).StartsWith(e)))))
                     {
                         if (IsOperandCheck == true)
                         {
