@@ -18,6 +18,7 @@ namespace Gosbust {
 		}
 
 		public bool Parse(string code, bool keepState, string baseDirectory, string compileReportFilename) {
+			errorMessage = null;
 			var list = WordList.Create(code);
 			var prog = new GosbustProgram(baseDirectory);
 
@@ -234,7 +235,7 @@ namespace Gosbust {
 			result = 0;
 
 			if (currentProgram == null || currentProgram.Count == 0) {
-				Console.WriteLine("Nothing to execute.");
+				errorMessage = "Nothing to execute.";
 				return false;
 			}
 

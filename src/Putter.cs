@@ -24,7 +24,7 @@ namespace Gosbust
 
         public override string Arguments
         {
-            get { return Buffer.SourceCode; }
+            get { return string.Format("{0} {1}", Value.SourceCode, Buffer.SourceCode); }
         }
 
         public override string GetCategory()

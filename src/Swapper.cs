@@ -121,8 +121,7 @@ namespace Gosbust
 
         public override string GetDoc()
         {
-            // This help text names SWPI although the command is SWPB.
-            return "SWPI X? Y?\r\nPuts the value of the first bit buffer in the second, and vice versa.\r\n - The first argument must be an initialized bit buffer.\r\n - The second argument must be an initialized bit buffer.\r\nShort version: X?<>Y?";
+            return "SWPB X? Y?\r\nPuts the value of the first bit buffer in the second, and vice versa.\r\n - The first argument must be an initialized bit buffer.\r\n - The second argument must be an initialized bit buffer.\r\nShort version: X?<>Y?";
         }
 
         public override string[] GetCommandNamesForMatch()
@@ -152,8 +151,7 @@ namespace Gosbust
 
         public override string GetDoc()
         {
-            // This help text describes bit buffers although SWPF swaps floats.
-            return "SWPI X? Y?\r\nPuts the value of the first bit buffer in the second, and vice versa.\r\n - The first argument must be an initialized bit buffer.\r\n - The second argument must be an initialized bit buffer.\r\nShort version: X?<>Y?";
+            return "SWPF X# Y#\r\nPuts the value of the first float buffer in the second, and vice versa.\r\n - The first argument must be an initialized float buffer.\r\n - The second argument must be an initialized float buffer.\r\nShort version: X#<>Y#";
         }
 
         public override string[] GetCommandNamesForMatch()
@@ -183,8 +181,7 @@ namespace Gosbust
 
         public override string GetDoc()
         {
-            // This help text describes float buffers although SWPI swaps integers.
-            return "SWPI X# Y#\r\nPuts the value of the first float buffer in the second, and vice versa.\r\n - The first argument must be an initialized float buffer.\r\n - The second argument must be an initialized float buffer.\r\nShort version: X#<>Y#";
+            return "SWPI X Y\r\nPuts the value of the first integer buffer in the second, and vice versa.\r\n - The first argument must be an initialized integer buffer.\r\n - The second argument must be an initialized integer buffer.\r\nShort version: X<>Y";
         }
 
         public override string[] GetCommandNamesForMatch()
