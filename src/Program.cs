@@ -519,9 +519,8 @@ namespace Gosbust
         /// </summary>
         static void SendToMemory(string cmd)
         {
-            // Splitting on single whitespace characters yields empty parts for repeated spaces;
-            // they collapse in the trimmed rebuild below.
-            var tmp1 = Regex.Split(cmd, @"\s");
+            // Splitting on whitespace runs collapses them in the rebuild below.
+            var tmp1 = Regex.Split(cmd, @"\s+");
 
             if (tmp1.Length > 1)
             {
