@@ -83,6 +83,7 @@ namespace Gosbust
             IntegerType buffer1 = IntegerType.TryCreateBuffer(parts[0]);
             IntegerType buffer2 = IntegerType.TryCreateBuffer(partsResult[0]);
             IntegerType result = IntegerType.TryCreateBuffer(partsResult[1]);
+            if (buffer1 == null || buffer2 == null || result == null) return null;
 
             // The result must be a variable, since storing into a constant or an unparsed operand
             // has no meaning.

@@ -110,8 +110,15 @@ namespace Gosbust {
 
 							if (cmdType == null) {
 								// A word that is not a keyword must be a complete short form;
-								// otherwise parsing fails with no message.
-								cmd = CommandFactory.GetCommandFromShort(word, instructionIndex);
+								// otherwise parsing fails, with the message of an operand that
+								// could not be evaluated, if any.
+								try {
+									cmd = CommandFactory.GetCommandFromShort(word, instructionIndex);
+								}
+								catch (Exception e) {
+									Console.WriteLine(e.Message);
+									cmd = null;
+								}
 								if (cmd == null) {
 									closeLog();
 									return false;

@@ -109,10 +109,10 @@ namespace Gosbust.Tests
         [Fact]
         public void FailureShowsOnlyItsOwnMessage()
         {
-            string output = Interpreter.Console("NEW", "<<A", "NEW", "RUN", "<<1 NOTAWORD", "QUIT");
+            string output = Interpreter.Console("NEW", "<<A", "NEW", "RUN", "<<1 NOTAWORD", "A=B$>>C?", "<<2", "QUIT");
 
             Assert.Contains("Gosbust> Undeclared integer: A\nGosbust> Gosbust> Nothing to execute.\nCompile report: ", output);
-            Assert.Contains("Gosbust> Parse failed.\nGosbust> ", output);
+            Assert.Contains("Gosbust> Parse failed.\nGosbust> Failed to evaluate Integer expression: B$\nParse failed.\nGosbust> 2\n", output);
             Assert.Single(Regex.Matches(output, "Undeclared"));
         }
 

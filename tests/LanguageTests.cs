@@ -143,6 +143,8 @@ namespace Gosbust.Tests
         [InlineData("p: ) P: )", "All procedures must have unique names.\n")]
         [InlineData("TOGL AB", "Bit buffer names are A? to Z?.\n")]
         [InlineData("PUTI 1 AB", "Failed to evaluate Integer expression: AB\n")]
+        [InlineData("A<B$>>C?", "Failed to evaluate Integer expression: B$\nParse failed.\n")]
+        [InlineData("A+B>>C$ GETS C$", "A+B\n")]
         public void ErrorsPrintTheirMessage(string code, string message)
         {
             Assert.StartsWith(message, Interpreter.Script(code));
