@@ -100,7 +100,8 @@ namespace Gosbust {
 					if (!inComment) {
 
 						if (word.StartsWith("/*")) {
-							inComment = true;
+							// A word such as "/*x*/" opens and closes the comment on its own.
+							inComment = !word.Substring(2).EndsWith("*/");
 							continue;
 						} else {
 							InstructionBase cmd;

@@ -96,10 +96,14 @@ namespace Gosbust
                                 s = new StringBuilder();
                             }
                         }
+
+                        // The character after the skip is looked at from the top again, so a
+                        // quote there toggles the state and a separator there splits again.
+                        i--;
+                        continue;
                     }
 
-                    // After a skip the index may already point past the end, so the next character
-                    // is only appended when it still exists.
+                    // Only a character that starts no separator or exception is appended here.
                     if (i < code.Length)
                         s.Append(code.Substring(i, 1));
                 }

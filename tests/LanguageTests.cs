@@ -132,7 +132,7 @@ namespace Gosbust.Tests
         [Fact]
         public void CommentsDoNothing()
         {
-            Assert.Equal("3\n", Interpreter.Script("/* <<1 GETI 2 */ <<3"));
+            Assert.Equal("3\n", Interpreter.Script("/* <<1 GETI 2 */ /*x*/ <<3"));
         }
 
         [Theory]
@@ -145,6 +145,7 @@ namespace Gosbust.Tests
         [InlineData("PUTI 1 AB", "Failed to evaluate Integer expression: AB\n")]
         [InlineData("A<B$>>C?", "Failed to evaluate Integer expression: B$\nParse failed.\n")]
         [InlineData("A+B>>C$ GETS C$", "A+B\n")]
+        [InlineData("2>>A A++5>>C <<C", "Parse failed.\n")]
         public void ErrorsPrintTheirMessage(string code, string message)
         {
             Assert.StartsWith(message, Interpreter.Script(code));
