@@ -165,7 +165,7 @@ namespace Gosbust
 
         protected override Datatypes.Datatypes Datatype
         {
-            get { return Datatypes.Datatypes.Bit; }
+            get { return Datatypes.Datatypes.Float; }
         }
 
         public override void WriteValue(GosbustProgram p)
@@ -199,7 +199,7 @@ namespace Gosbust
 
         protected override Datatypes.Datatypes Datatype
         {
-            get { return Datatypes.Datatypes.Bit; }
+            get { return Datatypes.Datatypes.Integer; }
         }
 
         public override void WriteValue(GosbustProgram p)
@@ -231,7 +231,7 @@ namespace Gosbust
 
         protected override Datatypes.Datatypes Datatype
         {
-            get { return Datatypes.Datatypes.Bit; }
+            get { return Datatypes.Datatypes.String; }
         }
 
         public override void WriteValue(GosbustProgram p)

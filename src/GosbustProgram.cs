@@ -120,9 +120,7 @@ namespace Gosbust
                 throw new Exception("Array buffer does not exist.");
             }
             string[] array = GetStringArrayBuffer(buffer);
-            // Only the upper bound is checked; a negative index reaches the array access and
-            // throws the runtime's own IndexOutOfRangeException instead of this message.
-            if (array.Length <= index)
+            if (index < 0 || array.Length <= index)
             {
                 throw new Exception("Array index is out of bounds.");
             }
@@ -148,7 +146,7 @@ namespace Gosbust
                 throw new Exception("Array buffer does not exist.");
             }
             string[] array = GetStringArrayBuffer(buffer);
-            if (array.Length <= index)
+            if (index < 0 || array.Length <= index)
             {
                 throw new Exception("Array index is out of bounds.");
             }
@@ -214,7 +212,7 @@ namespace Gosbust
                 throw new Exception("Array buffer does not exist.");
             }
             bool[] array = GetBitArrayBuffer(buffer);
-            if (array.Length <= index)
+            if (index < 0 || array.Length <= index)
             {
                 throw new Exception("Array index is out of bounds.");
             }
@@ -232,7 +230,7 @@ namespace Gosbust
                 throw new Exception("Array buffer does not exist.");
             }
             bool[] array = GetBitArrayBuffer(buffer);
-            if (array.Length <= index)
+            if (index < 0 || array.Length <= index)
             {
                 throw new Exception("Array index is out of bounds.");
             }
@@ -299,7 +297,7 @@ namespace Gosbust
                 throw new Exception("Array buffer does not exist.");
             }
             int[] array = GetIntArrayBuffer(buffer);
-            if (array.Length <= index)
+            if (index < 0 || array.Length <= index)
             {
                 throw new Exception("Array index is out of bounds.");
             }
@@ -312,16 +310,12 @@ namespace Gosbust
         /// </summary>
         public void SetIntArrayBuffer(char buffer, int index, int value)
         {
-            // Only the int array setter upper-cases the key; the other setters and all getters use
-            // the character exactly as passed, so a lower-case name can be found here but not
-            // elsewhere.
-            buffer = Char.ToUpper(buffer);
             if (!IntArrayBufferExists(buffer))
             {
                 throw new Exception("Array buffer does not exist.");
             }
             int[] array = GetIntArrayBuffer(buffer);
-            if (array.Length <= index)
+            if (index < 0 || array.Length <= index)
             {
                 throw new Exception("Array index is out of bounds.");
             }
@@ -388,7 +382,7 @@ namespace Gosbust
                 throw new Exception("Array buffer does not exist.");
             }
             double[] array = GetFloatArrayBuffer(buffer);
-            if (array.Length <= index)
+            if (index < 0 || array.Length <= index)
             {
                 throw new Exception("Array index is out of bounds.");
             }
@@ -406,7 +400,7 @@ namespace Gosbust
                 throw new Exception("Array buffer does not exist.");
             }
             double[] array = GetFloatArrayBuffer(buffer);
-            if (array.Length <= index)
+            if (index < 0 || array.Length <= index)
             {
                 throw new Exception("Array index is out of bounds.");
             }

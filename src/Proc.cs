@@ -75,11 +75,10 @@ namespace Gosbust
             if (word.StartsWith("("))
             {
                 word = word.Substring(1).Trim();
-                // A bare "(" or ":" leaves nothing to name, so it is not treated as a procedure.
-                if (word.Length < 1) return false;
+                // A bare "(" or ":", or one with a lone quote, leaves nothing to name, so it is not
+                // treated as a procedure.
+                if (word.Length < 1 || word == "\"") return false;
 
-                // A single quote character passes both checks, leaving Substring(1, -1), which
-                // throws.
                 if (word.StartsWith("\"") && word.EndsWith("\""))
                     procName = word.Substring(1, word.Length - 2).Trim();
                 else
@@ -90,7 +89,7 @@ namespace Gosbust
             if (word.EndsWith(":"))
             {
                 word = word.Substring(0, word.Length - 1).Trim();
-                if (word.Length < 1) return false;
+                if (word.Length < 1 || word == "\"") return false;
                 
                 if (word.StartsWith("\"") && word.EndsWith("\""))
                     procName = word.Substring(1, word.Length - 2).Trim();
