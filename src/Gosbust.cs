@@ -524,7 +524,9 @@ namespace Gosbust {
 								errorMessage = "A float cannot be converted to a float.";
 								return false;
 							case Datatypes.Datatypes.Integer:
-								(this.TargetBuffer as IntegerType).RuntimeStore(p, (int)d);
+								// A value out of the integer range, or NaN, throws here and leaves
+								// the result bit false.
+								(this.TargetBuffer as IntegerType).RuntimeStore(p, checked((int)d));
 								this.ResultBitBuffer.RuntimeStore(p, true);
 								break;
 							case Datatypes.Datatypes.String:

@@ -80,8 +80,8 @@ namespace Gosbust
                 {
                     Console.Write("Gosbust> ");
                     // Commands are matched case-insensitively below, but the trimmed original text
-                    // is kept for storing program lines.
-                    string line = Console.ReadLine().Trim();
+                    // is kept for storing program lines. The end of input counts as QUIT.
+                    string line = (Console.ReadLine() ?? "QUIT").Trim();
 
                     // *** From here, for lower case commands ***
                     switch (line.ToLower())
@@ -427,7 +427,7 @@ namespace Gosbust
             Console.WriteLine();
 
             Console.Write("Run this? (Y/N) ");
-            if (Console.ReadLine().Trim().ToLower().StartsWith("y"))
+            if ((Console.ReadLine() ?? "").Trim().ToLower().StartsWith("y"))
             {
                 string compileReportFilename = Path.Combine(Path.GetTempPath(), "gosbust.compile.log");
 

@@ -137,8 +137,7 @@ namespace Gosbust.Datatypes
 
                 var array = p.GetBitArrayBuffer(SourceCode[0]);
 
-                // Only the upper bound is checked here.
-                if (array.Length > n)
+                if (n >= 0 && array.Length > n)
                 {
                     array[n] = value;
                 }

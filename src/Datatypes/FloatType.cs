@@ -115,8 +115,7 @@ namespace Gosbust.Datatypes
 
                 var array = p.GetFloatArrayBuffer(SourceCode[0]);
 
-                // Only the upper bound is checked here.
-                if (array.Length > n)
+                if (n >= 0 && array.Length > n)
                 {
                     array[n] = value;
                 }

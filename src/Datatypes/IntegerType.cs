@@ -95,9 +95,8 @@ namespace Gosbust.Datatypes
 
 				int[] intArray = p.GetIntArrayBuffer(this.SourceCode[0]);
 
-				// Only the upper bound is checked here; an index equal to or past the length is
-				// reported as out of range.
-				if (intArray.Length > index)
+				// A negative index, or one equal to or past the length, is reported as out of range.
+				if (index >= 0 && intArray.Length > index)
 					intArray[index] = value;
 				else
 					throw new Exception(string.Format("Integer array index out of bounds: {0}", this.SourceCode));

@@ -150,9 +150,8 @@ namespace Gosbust.Datatypes
 
 				string[] stringArray = p.GetStringArrayBuffer(this.SourceCode[0]);
 
-				// Only the upper bound is checked; an index at or past the length is reported as
-				// out of range.
-				if (stringArray.Length > index)
+				// A negative index, or one at or past the length, is reported as out of range.
+				if (index >= 0 && stringArray.Length > index)
 					stringArray[index] = value.Value;
 				else
 					throw new Exception(string.Format("String array index out of bounds: {0}", this.SourceCode));
