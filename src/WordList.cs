@@ -104,8 +104,7 @@ namespace Gosbust
                     }
 
                     // Only a character that starts no separator or exception is appended here.
-                    if (i < code.Length)
-                        s.Append(code.Substring(i, 1));
+                    s.Append(code.Substring(i, 1));
                 }
 
                 // The text after the last separator is always added, so a trailing separator
