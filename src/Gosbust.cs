@@ -98,8 +98,7 @@ namespace Gosbust {
 				foreach (var text in ic.GetCommandNamesForMatch()) {
 					// Case-insensitive comparison, so "andb" and "ANDB" both match.
 					if (string.Compare(text, Cmd, true) == 0) {
-						var type = ic.GetType();
-						return type;
+						return ic.GetType();
 					}
 				}
 			}
@@ -113,8 +112,7 @@ namespace Gosbust {
 			foreach (var ic in instruction_dummies) {
 				foreach (var text in ic.GetCommandNamesForMatch()) {
 					if (string.Compare(text, Cmd, true) == 0) {
-						var type = ic;
-						return type;
+						return ic;
 					}
 				}
 			}
@@ -170,9 +168,7 @@ namespace Gosbust {
 		public static AndB ConstructObject(int instructionIndex, string CmdU, WordList list) {
 			// Arguments are popped in source order: first operand, second operand, then result
 			// buffer.
-			var ops = new AndB(instructionIndex, list.PopString(), list.PopString(), list.PopString());
-
-			return ops;
+			return new AndB(instructionIndex, list.PopString(), list.PopString(), list.PopString());
 		}
 
 		/// <summary>
@@ -182,8 +178,7 @@ namespace Gosbust {
 		public static AndB CreateDummy() {
 			// Empty names fail IsOk, but the dummy is only used for matching and documentation and
 			// is never executed.
-			var dummy = new AndB(0, "", "", "");
-			return dummy;
+			return new AndB(0, "", "", "");
 		}
 
 		/// <summary>
@@ -287,9 +282,9 @@ namespace Gosbust {
 
 			// Matches e.g. "A?&B?>>C?" or "A?&1>>C?"; the pattern has no end anchor, so trailing
 			// text after the third name is kept in bitBuffer3 and left for IsOk to reject.
-			string pattern1 = "^[A-Z]\\?\\&([A-Z]\\?|[0|1]+)>>[A-Z]\\?";
+			string pattern = "^[A-Z]\\?\\&([A-Z]\\?|[0|1]+)>>[A-Z]\\?";
 
-			if (Regex.IsMatch(word, pattern1, RegexOptions.IgnoreCase)) {
+			if (Regex.IsMatch(word, pattern, RegexOptions.IgnoreCase)) {
 				// The result buffer is cut off first so the remaining "A?&B?" can be split at "&".
 				bitBuffer3 = word.Substring(word.IndexOf(">>") + 2);
 				word = word.Substring(0, word.IndexOf(">>"));
@@ -327,15 +322,12 @@ namespace Gosbust {
 		}
 
 		public static Arry ConstructObject(int instructionIndex, string CmdU, WordList list) {
-			var ops = new Arry(instructionIndex, list.PopString(), list.PopString());
-
-			return ops;
+			return new Arry(instructionIndex, list.PopString(), list.PopString());
 		}
 
 		public static Arry CreateDummy() {
 			// Valid arguments so the dummy passes IsOk if it is ever checked.
-			var dummy = new Arry(0, "A", "1");
-			return dummy;
+			return new Arry(0, "A", "1");
 		}
 
 		public override bool IsOk() {
@@ -432,14 +424,11 @@ namespace Gosbust {
 		}
 
 		public static Conv ConstructObject(int instructionIndex, string CmdU, WordList list) {
-			var ops = new Conv(instructionIndex, list.PopString(), list.PopString(), list.PopString());
-
-			return ops;
+			return new Conv(instructionIndex, list.PopString(), list.PopString(), list.PopString());
 		}
 
 		public static Conv CreateDummy() {
-			var dummy = new Conv(0, "A", "A", "A?");
-			return dummy;
+			return new Conv(0, "A", "A", "A?");
 		}
 
 		/// <summary>
@@ -666,9 +655,9 @@ namespace Gosbust {
 
 			// Anchored at both ends, e.g. "A$>>B>>C?": source and target may have any suffix or
 			// none (integer), and the result must be a bit buffer.
-			string pattern1 = "^[A-Z](\\?|#|\\$)?>>[A-Z](\\?|#|\\$)?>>[A-Z]\\?$";
+			string pattern = "^[A-Z](\\?|#|\\$)?>>[A-Z](\\?|#|\\$)?>>[A-Z]\\?$";
 
-			if (Regex.IsMatch(word, pattern1, RegexOptions.IgnoreCase)) {
+			if (Regex.IsMatch(word, pattern, RegexOptions.IgnoreCase)) {
 				// The pattern guarantees exactly three parts, so the indexes below are in range.
 				var q = Regex.Split(word, ">>");
 

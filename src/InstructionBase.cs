@@ -52,9 +52,7 @@ namespace Gosbust {
 		public string CommandName {
 			// The first keyword is the name used in messages, reports and ToString.
 			get {
-				var names = this.GetCommandNamesForMatch();
-				var name = names[0];
-				return name;
+				return this.GetCommandNamesForMatch()[0];
 			}
 		}
 
@@ -96,12 +94,9 @@ namespace Gosbust {
 		}
 
 		protected bool CheckIntValue(string value, out int result) {
-			var i = 0;
-
 			// Uses the current culture and default integer style, unlike CheckFloatValue, which
 			// uses the invariant culture.
-			if (int.TryParse(value, out i)) {
-				result = i;
+			if (int.TryParse(value, out result)) {
 				return true;
 			}
 
@@ -111,10 +106,7 @@ namespace Gosbust {
 		}
 
 		protected bool CheckFloatValue(string value, out double result) {
-			var i = 0.0;
-
-			if (double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out i)) {
-				result = i;
+			if (double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out result)) {
 				return true;
 			}
 
