@@ -108,7 +108,7 @@ namespace Gosbust {
 		/// <summary>
 		/// Gets a command from a keyword match.
 		/// </summary>
-		public static InstructionBase GetTypeFromKeywordMatch(string Cmd) {
+		public static InstructionBase GetCommandFromKeywordMatch(string Cmd) {
 			foreach (var ic in instruction_dummies) {
 				foreach (var text in ic.GetCommandNamesForMatch()) {
 					if (string.Compare(text, Cmd, true) == 0) {

@@ -248,7 +248,7 @@ namespace Gosbust
                                 {
                                     string arg1 = wordlst[wordlst.Length - 1].Trim();
 
-                                    var i = CommandFactory.GetTypeFromKeywordMatch(arg1.ToUpper());
+                                    var i = CommandFactory.GetCommandFromKeywordMatch(arg1.ToUpper());
                                     if (i != null)
                                     {
                                         Console.WriteLine(String.Format("{0} ({1})", i.CommandName, i.GetCategory()));
