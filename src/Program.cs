@@ -69,10 +69,10 @@ namespace Gosbust
                 // direct-mode lines can carry over between inputs.
                 GosbustParser p = new GosbustParser();
                 // The loop continues while this is true; QUIT sets it false.
-                bool exitFLang = true;
-                // Passed as the reset flag on the next direct-mode Parse; RESET clears it for
-                // exactly one parse, after which it goes back to true.
-                bool bReset = true;
+                bool runFLang = true;
+                // Passed as keepState on the next direct-mode Parse; RESET clears it for exactly
+                // one parse, after which it goes back to true.
+                bool keepState = true;
 
                 ResourceManager rm = new ResourceManager("Gosbust.Properties.Resources", Assembly.GetExecutingAssembly());
 
@@ -107,7 +107,7 @@ namespace Gosbust
                             break;
                         case "reset":
                             Console.WriteLine("State deleted.");
-                            bReset = false;
+                            keepState = false;
                             break;
                         case "fibonacci":
                         case "fizzbuzz":
@@ -120,7 +120,7 @@ namespace Gosbust
                             break;
                         case "quit":
                             Console.WriteLine("Bye.");
-                            exitFLang = false;
+                            runFLang = false;
                             break;
                         case "log":
                             DisplayLog();
@@ -219,11 +219,11 @@ namespace Gosbust
                                 // command names in alphabetical order.
                                 foreach (var cat in CommandFactory.InstructionDummies.GroupBy(c => c.GetCategory()).OrderBy(g => g.Key).Select(g => new { Category = g.Key }))
                                 {
-                                    sb.AppendLine(cat.Category.ToString());
+                                    sb.AppendLine(cat.Category);
 
                                     StringBuilder sub = new StringBuilder();
                                     sub.Append("  ");
-                                    CommandFactory.InstructionDummies.Where(c => c.GetCategory() == cat.Category.ToString()).OrderBy(c => c.CommandName).ToList().ForEach(c =>
+                                    CommandFactory.InstructionDummies.Where(c => c.GetCategory() == cat.Category).OrderBy(c => c.CommandName).ToList().ForEach(c =>
                                         sub.Append(" " + c.CommandName));
                                     sb.AppendLine(sub.ToString());
                                 }
@@ -282,7 +282,7 @@ namespace Gosbust
                                         // Direct-mode lines are parsed without a compile log file,
                                         // so LOG still shows the last full program or script
                                         // compile.
-                                        if (p.Parse(line, bReset, WorkingDirectory, null))
+                                        if (p.Parse(line, keepState, WorkingDirectory, null))
                                         {
                                             if (p.Execute(out ret))
                                             {
@@ -316,14 +316,14 @@ namespace Gosbust
 
                                         // Set back after every non-empty direct-mode line, so a
                                         // RESET affects only the next statement.
-                                        bReset = true;
+                                        keepState = true;
                                     }
                                 }
                             }
                             break;
                     }
 
-                } while (exitFLang);
+                } while (runFLang);
             }
             else if (args.Length == 1)
             {
@@ -401,9 +401,6 @@ namespace Gosbust
                     using (StreamReader sr = new StreamReader(filename, Encoding.UTF8))
                     {
                         source = sr.ReadToEnd();
-                        // Redundant with the using block, which also closes the reader; kept here
-                        // as is.
-                        sr.Close();
                     }
 
                     return true;
@@ -498,7 +495,6 @@ namespace Gosbust
                     using (StreamReader sr = new StreamReader(compileReportFilename, Encoding.UTF8))
                     {
                         Console.Write(sr.ReadToEnd());
-                        sr.Close();
                     }
                 }
                 else
@@ -520,12 +516,12 @@ namespace Gosbust
         static void SendToMemory(string cmd)
         {
             // Splitting on whitespace runs collapses them in the rebuild below.
-            var tmp1 = Regex.Split(cmd, @"\s+");
+            var words = Regex.Split(cmd, @"\s+");
 
-            if (tmp1.Length > 1)
+            if (words.Length > 1)
             {
                 int num = 0;
-                if (Int32.TryParse(tmp1[0], out num))
+                if (Int32.TryParse(words[0], out num))
                 {
                     // Removed first because SortedList.Add throws on a duplicate key.
                     if (mem_program.ContainsKey(num))
@@ -533,18 +529,18 @@ namespace Gosbust
 
                     StringBuilder sb = new StringBuilder();
 
-                    for (int i = 1; i < tmp1.Length; i++)
+                    for (int i = 1; i < words.Length; i++)
                     {
-                        sb.Append(tmp1[i].ToString().Trim() + " ");
+                        sb.Append(words[i].Trim() + " ");
                     }
 
                     mem_program.Add(num, sb.ToString().Trim());
                 }
             }
-            else if (tmp1.Length == 1)
+            else if (words.Length == 1)
             {
                 int num = 0;
-                if (Int32.TryParse(tmp1[0], out num))
+                if (Int32.TryParse(words[0], out num))
                 {
                     if (mem_program.ContainsKey(num))
                         mem_program.Remove(num);
