@@ -53,7 +53,7 @@ namespace Gosbust
                 {
                     // Each quote character toggles the state, so separators inside a quoted string
                     // never split.
-                    if (i < code.Length && code.Substring(i, 1) == "\"")
+                    if (code.Substring(i, 1) == "\"")
                     {
                         bInsideQuote = !bInsideQuote;
                     }
@@ -75,12 +75,12 @@ namespace Gosbust
                             string FoundSubToken = "";
 
                             // With several matching exceptions, the last one in the list wins.
-                            foreach (var ch in exceptions)
+                            foreach (var exception in exceptions)
                             {
-                                if (code.Substring(i).StartsWith(ch))
+                                if (code.Substring(i).StartsWith(exception))
                                 {
                                     bSubTokenFound = true;
-                                    FoundSubToken = ch;
+                                    FoundSubToken = exception;
                                 }
                             }
 
